@@ -55,6 +55,10 @@ public static class BlazorAppServiceCollectionExtensions
         services.AddSingleton<IAuthorizationMiddlewareResultHandler, BlazorAuthorizeMiddlewareResultHandler>();
 
         services.AddScoped<IBlazorAppClient, T>();
+        services.AddAuthorization();
+        services.AddOptions<AppSettingsOptions>().BindConfiguration("AppSettings");
+        services.AddScoped(typeof(BelraNo.Database.IDataServiceProvider<>), typeof(BelraNo.Database.SqlSugarDataServiceProvider<>));
+        services.AddScoped<BelraNo.Supports.IStorageProvider, BelraNo.Supports.LocalStorageProvider>();
     }
 
     public static void UseBlazorAppClient<AppComponent>(this IApplicationBuilder app, string basePath, List<RouteNode> routes)

@@ -1,4 +1,3 @@
-using BelraNo.Layout;
 using Microsoft.AspNetCore.Components;
 using BlazorComponent;
 using Masa.Blazor;
@@ -72,4 +71,30 @@ public class DataviewFormItemAttribute : BaseDataviewColumnAttribute
 
     public bool IsReadonlyWhenModify { get; set; } //是否只读
 
+}
+
+/// <summary>
+/// Marks an entity class as a data view; Title names its tables and forms.
+/// </summary>
+[AttributeUsage(AttributeTargets.Class)]
+public class DataviewAttribute : Attribute
+{
+    public string? Title { get; set; }
+}
+
+/// <summary>
+/// Names the properties that the entity's table leaves out.
+/// </summary>
+[AttributeUsage(AttributeTargets.Class)]
+public class QueryIgnoresAttribute : Attribute
+{
+    public string[] Fields { get; set; } = [];
+}
+
+/// <summary>
+/// Marks a property read from a joined table: a column of the entity's table, not of its form.
+/// </summary>
+[AttributeUsage(AttributeTargets.Property)]
+public class JoinColumnAttribute : Attribute
+{
 }

@@ -141,20 +141,24 @@ public class BaseDataviewTable<TDv>: OwningComponentBase where TDv:BaseEntity,ne
         return Task.FromResult(new TDv());
     }
 
-    protected async Task<bool> SaveDataHandle(TDv menu, bool isUpdate)
+    protected async Task<bool> SaveDataHandle(TDv menu, bool isNew)
     {
         if (SaveDataFunc is not null)
         {
-            return await SaveDataFunc.Invoke(menu, isUpdate);
+            return await SaveDataFunc.Invoke(menu, isNew);
         }
         else
         {
             // Without a save callback, an insert appends to the local list and refreshes the
-            // count; an update needs nothing more because the form edits its own object.
-            if (!isUpdate)
+            // count; an update puts the form's copy in the listed row's place.
+            if (isNew)
             {
                 Items?.Add(menu);
                 TotalRecCount = Items?.Count ?? 0;
+            }
+            else if (Items?.FindIndex(x => x.Id == menu.Id) is int index and >= 0)
+            {
+                Items[index] = menu;
             }
             return await Task.FromResult(true);
         }
@@ -162,7 +166,8 @@ public class BaseDataviewTable<TDv>: OwningComponentBase where TDv:BaseEntity,ne
 
     protected async Task DeleteDataHandle(TDv data)
     {
-        // The delete callback runs only when the user confirms; cancelling does nothing.
+        // The delete runs only when the user confirms; cancelling does nothing. Without a delete
+        // callback the row is removed from Items.
         await PopupService.MiniConfirmAsync(options =>
         {
             // Title is assumed non-null here; it may be null when neither the parameter nor the
@@ -171,7 +176,16 @@ public class BaseDataviewTable<TDv>: OwningComponentBase where TDv:BaseEntity,ne
             options.Type = AlertTypes.Warning;
             options.OnOk = async (args) =>
             {
-                await DeleteDataFunc.Invoke(data);
+                if (DeleteDataFunc is not null)
+                {
+                    await DeleteDataFunc.Invoke(data);
+                }
+                else
+                {
+                    Items?.Remove(data);
+                    TotalRecCount = Items?.Count ?? 0;
+                }
+                if (AutoLoad) DataRefresh(); else StateHasChanged();
             };
         });
     }

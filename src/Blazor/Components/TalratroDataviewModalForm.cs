@@ -21,6 +21,9 @@ public class TalratroDataviewModalForm<TDv>: BaseDataviewForm<TDv> where TDv: Ba
     [Parameter]
     public  bool Drawer{ get; set; }
 
+    [Parameter]
+    public bool PageMode { get; set; }
+
     /// <summary>
     /// Shared body for the modal and the drawer; it shows fields only once data is loaded and the
     /// panel is open.

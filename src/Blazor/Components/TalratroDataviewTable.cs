@@ -73,14 +73,16 @@ namespace BelraNo.Blazor.Components
             }
 
             __builder.OpenComponent<TalratroDataviewModalForm<TDv>>(3);
-            __builder.AddAttribute(4, "EditRecId", EditRecId);
+            __builder.AddAttribute(4, "RecId", EditRecId);
             // The dialog title is the page title with "管理" removed.
             __builder.AddAttribute(5, "Title", Title?.Replace("管理", ""));
             __builder.AddAttribute(6, "PageMode", PageMode);
-            __builder.AddAttribute(7, "GetEditDataHandle", new Func<long?, System.Threading.Tasks.Task<TDv>>(GetEditDataHandle));
-            __builder.AddAttribute(8, "SaveDataHandle", new Func<TDv, bool, System.Threading.Tasks.Task<bool>>(SaveDataHandle));
+            __builder.AddAttribute(7, "GetEditDataFunc", new Func<long?, System.Threading.Tasks.Task<TDv>>(GetEditDataHandle));
+            __builder.AddAttribute(8, "SaveDataFunc", new Func<TDv, bool, System.Threading.Tasks.Task<bool>>(SaveDataHandle));
             __builder.AddAttribute(9, "Visible", EditFormVisible);
             __builder.AddAttribute(10, "VisibleChanged", EventCallback.Factory.Create<bool>(this, value => EditFormVisible = value));
+            // A saved record shows once the page is loaded again.
+            __builder.AddAttribute(74, "OnSave", EventCallback.Factory.Create<TDv>(this, () => { if (AutoLoad) DataRefresh(); }));
             __builder.CloseComponent();
 
             if (BodyContent == null)
@@ -390,11 +392,14 @@ namespace BelraNo.Blazor.Components
         }
 
         /// <summary>
-        /// Empty here, so the AutoLoad calls in the handlers below reload nothing in this class,
-        /// and DataLoadingState stays true unless some other code clears it.
+        /// Loads page PageNo of InnerPageRecCount records into Items and TotalRecCount, then clears
+        /// DataLoadingState and renders again.
         /// </summary>
-        protected override void DataRefresh()
+        protected override async void DataRefresh()
         {
+            Items = await DataServiceProvider.GetPageListAsync(PageNo, InnerPageRecCount, TotalRecCount);
+            DataLoadingState = false;
+            await InvokeAsync(StateHasChanged);
         }
 
         protected override void OnInitialized()

@@ -1,7 +1,6 @@
 using Masa.Blazor;
 using Microsoft.AspNetCore.Components;
 using BelraNo;
-using BelraNo.Blazor.ServerService;
 using BelraNo.Blazor.MsAppClient;
 using BelraNo.Dataview;
 
@@ -9,8 +8,6 @@ using SqlSugar;
 using OneOf;
 using System.Linq.Expressions;
 using BlazorComponent;
-using BelraNo.Blazor.Extensions;
-using BelraNo.Blazor.Utils;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Options;
@@ -244,7 +241,7 @@ namespace BelraNo.Blazor.Components
                 cardBuilder.OpenComponent<TalratroDataviewModalForm<TDv>>(104);
                 cardBuilder.AddComponentParameter(105, "PageMode", PageMode);
                 cardBuilder.AddComponentParameter(106, "RecId", EditRecId);
-                cardBuilder.AddComponentParameter(107, "GetDataFunc", new Func<long?, Task<TDv>>(GetEditDataHandle));
+                cardBuilder.AddComponentParameter(107, "GetEditDataFunc", new Func<long?, Task<TDv>>(GetEditDataHandle));
                 cardBuilder.AddComponentParameter(108, "SaveDataFunc", new Func<TDv, bool, Task<bool>>(SaveDataHandle));
                 cardBuilder.AddComponentParameter(109, "Visible", EditFormVisible);
                 cardBuilder.AddComponentParameter(110, "VisibleChanged", EventCallback.Factory.Create<bool>(this, value => EditFormVisible = value));

@@ -13,6 +13,7 @@ using Microsoft.JSInterop;
 using Newtonsoft.Json;
 using BelraNo.Blazor.Data;
 using BelraNo.DependencyInjection;
+using BelraNo.Extensions;
 using System.Reflection;
 using BelraNo.Blazor.MsAppClient.DynamicModule;
 using BelraNo.Blazor.Components;

@@ -1,7 +1,5 @@
 using BlazorComponent;
 using Masa.Blazor;
-using BelraNo.MsAppClientCore;
-using BelraNo.Settings;
 using OneOf;
 using System.Text.Json;
 

@@ -47,7 +47,7 @@ public class AxiosService
             { AppSettings.Value.RequestDateTimeAttrName,timestamp}
         });
         headers = headers == null ? defaultHeaders : headers.AddOrUpdate(defaultHeaders);
-        var res = await JSRuntime.InvokeAsync<RESTfulResult<T>>("MKAxios", ("post", "json", "utf-8", "XSRF-TOKEN", "X-XSRF-TOKEN", headers, Path.Combine(Options.CurrentValue.BaseUrl, url), data));
+        var res = await JSRuntime.InvokeAsync<RESTfulResult<T>>("MKAxios", "post", "json", "utf-8", "XSRF-TOKEN", "X-XSRF-TOKEN", headers, Path.Combine(Options.CurrentValue.BaseUrl, url), data);
         return res;
     }
 
@@ -60,7 +60,7 @@ public class AxiosService
             { AppSettings.Value.RequestDateTimeAttrName,timestamp}
         });
         headers = headers == null ? defaultHeaders : headers.AddOrUpdate(defaultHeaders);
-        var res = await JSRuntime.InvokeAsync<RESTfulResult<T>>("MKAxios", ("get", "json", "utf-8", "XSRF-TOKEN", "X-XSRF-TOKEN", headers, Path.Combine(Options.CurrentValue.BaseUrl, url), data));
+        var res = await JSRuntime.InvokeAsync<RESTfulResult<T>>("MKAxios", "get", "json", "utf-8", "XSRF-TOKEN", "X-XSRF-TOKEN", headers, Path.Combine(Options.CurrentValue.BaseUrl, url), data);
         return res;
     }
 

@@ -48,7 +48,7 @@ namespace BelraNo.Blazor.Components.DynamicDataFormItems
                 {
                     if (Value==null)
                     {
-						IList itemslist = new List<TDv>();
+						IList itemslist = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(valType.GetGenericArguments()))!;
 						Value = itemslist;
 					}
 					ComponentType = typeof(TalratroDataviewDetailEditTable<>);

@@ -7,7 +7,6 @@ using Masa.Blazor;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Routing;
 using Masa.Blazor.Presets;
-using Masa.Blazor.Components.DataTable;
 using BelraNo.Blazor.MsAppClient;
 namespace BelraNo.Blazor.MsAppClient.Components
 {

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Masa.Blazor;
 using BelraNo.Blazor.MsAppClient.Extensions;
+using BelraNo.Extensions;
 
 namespace BelraNo.Blazor.MsAppClient.DynamicModule
 {

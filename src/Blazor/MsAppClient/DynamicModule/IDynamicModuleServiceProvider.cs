@@ -1,7 +1,6 @@
 using BlazorComponent;
 using Microsoft.AspNetCore.Components;
 using BelraNo.Blazor;
-using BelraNo.MsAppClientCore;
 using System.Reflection;
 
 namespace BelraNo.Blazor.MsAppClient.DynamicModule

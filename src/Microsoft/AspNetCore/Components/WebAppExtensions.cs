@@ -33,7 +33,7 @@ public static class ComponentTableHelper
     {
         // Modules are scanned in reverse order and this assembly last, so for a shared name a
         // later scan overwrites an earlier entry.
-        var modules = BelraNo.SysaLio.AppModules.Reverse().ToArray();
+        var modules = BelraNo.MkApp.AppModules.Reverse().ToArray();
         var assemblies = new List<Assembly>(modules.Select(module => module.GetType().Assembly))
         {
             Assembly.GetExecutingAssembly()

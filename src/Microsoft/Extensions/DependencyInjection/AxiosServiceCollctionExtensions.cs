@@ -20,6 +20,7 @@ public static class AxiosServiceCollctionExtensions
     {
         services.AddOptions<AxiosSettingsOptions>();
         services.AddScoped<AxiosService>();
+        services.AddScoped<BelraNo.RequestExtensions.DefaultRequestSignAuthService>();
         // Set on a static, so the last registration wins and the value is shared by every service
         // provider.
         AxiosScript = "_content/BelraNo.Blazor/assets/js/axios.min.js";

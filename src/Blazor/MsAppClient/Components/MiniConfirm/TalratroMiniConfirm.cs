@@ -3,7 +3,6 @@ using System;
 using System.Threading.Tasks;
 using Masa.Blazor;
 using Masa.Blazor.Popup.Components;
-using Masa.Blazor.Popup.Internal;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.CompilerServices;
 using Microsoft.AspNetCore.Components.Rendering;

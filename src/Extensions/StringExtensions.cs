@@ -1,0 +1,15 @@
+namespace BelraNo.Extensions;
+
+public static class StringExtensions
+{
+    /// <summary>
+    /// A web path: '/' separators, no doubled '/', one leading '/', a trailing '/' kept; "admin//users\" gives
+    /// "/admin/users/".
+    /// </summary>
+    public static string ToWebAccessPath(this string path)
+    {
+        var parts = path.Replace('\\', '/').Split('/', StringSplitOptions.RemoveEmptyEntries);
+        var trailing = parts.Length > 0 && path.Replace('\\', '/').EndsWith('/') ? "/" : "";
+        return "/" + string.Join("/", parts) + trailing;
+    }
+}

@@ -1,0 +1,7 @@
+namespace SqlSugar;
+
+/// <summary>The base of every record: its key.</summary>
+public class BaseEntity
+{
+    public long Id { get; set; }
+}
