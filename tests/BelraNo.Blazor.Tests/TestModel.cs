@@ -58,7 +58,7 @@ public class Order : BaseEntity
 
 public class Node : BaseEntity, IDataviewTree<Node>
 {
-    public string Label { get; set; } = "";
+    [SugarColumn] public string Label { get; set; } = "";
     public List<Node> Children { get; set; } = [];
     public string GetIcon() => "mdi-folder";
     public long GetValue() => Id;
