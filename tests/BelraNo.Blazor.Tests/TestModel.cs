@@ -51,7 +51,7 @@ public class Line : BaseEntity
 
 public class Order : BaseEntity
 {
-    [SugarColumn, DataviewFormItem(Title = "Order title")] public string Title { get; set; } = "";
+    [SugarColumn, DataviewFormItem(Title = "Order title", Order = 5)] public string Title { get; set; } = "";
     [SugarColumn, DataviewFormItem(ComponentType = "TalratroDataSelect<>"), BindSelectDvs(DvType = typeof(Tag), LabelFieldName = "Name")] public long TagId { get; set; }
     [Navigate, DataviewFormItem] public List<Line>? Lines { get; set; }
 }

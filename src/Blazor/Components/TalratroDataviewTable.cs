@@ -431,19 +431,20 @@ namespace BelraNo.Blazor.Components
 
 
         /// <summary>
-        /// Loading is set before the refresh so the skeleton shows while new data is fetched.
+        /// With AutoLoad, loading is set before the refresh so the skeleton shows while new data is
+        /// fetched; without it nothing is fetched, so nothing is loading.
         /// </summary>
         protected void InnerPageRecCountChangeHandle(int pageRecCount)
         {
             InnerPageRecCount = pageRecCount;
-            DataLoadingState = true;
+            DataLoadingState = AutoLoad;
 
             if (AutoLoad) DataRefresh();
         }
 
         protected void PageNoChangeHandle(int pageNo)
         {
-            DataLoadingState = true;
+            DataLoadingState = AutoLoad;
 
             if (AutoLoad) DataRefresh();
         }
@@ -457,7 +458,7 @@ namespace BelraNo.Blazor.Components
             LoadDataOptions = options;
 
             PageNo = LoadDataOptions?.Page ?? 1;
-            DataLoadingState = true;
+            DataLoadingState = AutoLoad;
 
             if (AutoLoad) DataRefresh();
         }
