@@ -72,7 +72,11 @@ public static class DataviewComponentExtensions
                 }
                 column.Name = field.Name;
 
-                if (column.Order == 0)
+                if (columns.Any(item => ReferenceEquals(item, column)))
+                {
+                    // A class-level column got its order when it was read above.
+                }
+                else if (column.Order == 0)
                 {
                     column.Order = orderNum++;
                 }
@@ -123,7 +127,11 @@ public static class DataviewComponentExtensions
                     column.Title = display?.Name ?? dvColumn?.Title ?? field.Name;
                 }
 
-                if (column.Order == 0)
+                if (columns.Any(item => ReferenceEquals(item, column)))
+                {
+                    // A class-level item got its order when it was read above.
+                }
+                else if (column.Order == 0)
                 {
                     column.Order = orderNum++;
                 }

@@ -53,6 +53,16 @@ public class FormTests : LibraryContext
     }
 
     [Fact]
+    public async Task InlineFormHandsAFailedLoadToTheRenderer()
+    {
+        Render<TalratroDataviewForm<Item>>(form => form
+            .Add(f => f.GetEditDataFunc, _ => Task.FromException<Item>(new InvalidOperationException("No such record")))
+            .Add(f => f.SaveDataFunc, (_, _) => Task.FromResult(true)));
+        var error = await Renderer.UnhandledException.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal("No such record", error.Message);
+    }
+
+    [Fact]
     public void GeneratedFieldsBindATableSelectAndADetailTable()
     {
         Db.Insertable(new Tag { Name = "Red" }).ExecuteCommandAsync().Wait();
@@ -125,9 +135,21 @@ public class FormTests : LibraryContext
     public void EnumSelectListsTheMembersByDisplayName()
     {
         Kind? chosen = null;
-        var cut = Render<TalratroDataSelect<Kind>>(p => p.Add(s => s.Label, "Kind").Add(s => s.ValueChanged, value => chosen = value));
+        var cut = Render<TalratroDataSelect<Kind>>(p => p.Add(s => s.Label, "Kind").Add(s => s.ValueChanged, value => chosen = value).Add(s => s.Value, Kind.Small));
         Assert.Equal(["", "Small", "Very big"], cut.FindAll("option").Select(o => o.TextContent));
+        Assert.Null(chosen);
         cut.Find("select").Change("1");
         Assert.Equal(Kind.Big, chosen);
+    }
+
+    [Fact]
+    public void TableSelectTakesTheValueFieldAsTheSelectsValueType()
+    {
+        Db.Insertable(new Tag { Name = "Red" }).ExecuteCommandAsync().Wait();
+        int? chosen = null;
+        var cut = Render<TalratroDataSelect<int>>(p => p.Add(s => s.BindDv, typeof(Tag)).Add(s => s.ValueChanged, value => chosen = value));
+        cut.WaitForAssertion(() => Assert.Equal(["", "Red"], cut.FindAll("option").Select(o => o.TextContent)));
+        cut.Find("select").Change("0");
+        Assert.Equal(1, chosen);
     }
 }

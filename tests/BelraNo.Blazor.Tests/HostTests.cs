@@ -74,8 +74,10 @@ public class AppComponentTests : LibraryContext
     public void ModulePagesAreRoutedUntilTheModuleIsRemoved()
     {
         var modules = Services.GetRequiredService<IDynamicModuleServiceProvider>();
-        modules.AddBlazorModule(option => { option.BaseUrl = "mod"; option.AddBlazorPage<ExtraPage>("extra"); });
+        modules.AddBlazorModule(option => { option.BaseUrl = "mod"; option.AddBlazorPage<ExtraPage>("extra").AddBlazorPage<ExtraPage>("more"); });
         Services.GetRequiredService<NavigationManager>().NavigateTo("mod/extra");
+        Assert.Contains("Extra page", Render<BlazorAppContent>().Markup);
+        Services.GetRequiredService<NavigationManager>().NavigateTo("mod/more");
         Assert.Contains("Extra page", Render<BlazorAppContent>().Markup);
 
         modules.Remove("BelraNo.Blazor.DynamicPages");

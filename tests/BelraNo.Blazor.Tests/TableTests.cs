@@ -112,14 +112,24 @@ public class TableTests : LibraryContext
     {
         Item? saved = null;
         var closed = false;
+        var (loads, saves) = (0, 0);
         var cut = Render<MApp>(app => app.AddChildContent<TalratroDataviewModalForm<Item>>(form => form
             .Add(f => f.Drawer, true).Add(f => f.Visible, true).Add(f => f.RecId, 7)
-            .Add(f => f.GetEditDataFunc, id => Task.FromResult(new Item { Id = id!.Value, Name = "Seven" }))
-            .Add(f => f.SaveDataFunc, (item, isNew) => { saved = isNew ? null : item; return Task.FromResult(true); })
+            .Add(f => f.GetEditDataFunc, id => { loads++; return Task.FromResult(new Item { Id = id!.Value, Name = "Seven" }); })
+            .Add(f => f.SaveDataFunc, (item, isNew) => ++saves == 1 ? Task.FromException<bool>(new InvalidOperationException("Database down"))
+                : Task.FromResult((saved = isNew ? null : item) is not null))
             .Add(f => f.VisibleChanged, visible => closed = !visible)));
         cut.WaitForAssertion(() => Assert.Equal("Seven", cut.Find(".m-drawer input").GetAttribute("value")));
+        cut.Find(".m-drawer input").Change("Changed");
+        cut.Render(_ => { });
+        Assert.Equal(1, loads);
+
         cut.Find(".m-modal__save").Click();
-        cut.WaitForAssertion(() => Assert.Equal(7, saved?.Id));
+        Assert.False(closed);
+        Assert.Contains("m-toast error", cut.Markup);
+        Assert.Equal("Changed", cut.Find(".m-drawer input").GetAttribute("value"));
+        cut.Find(".m-modal__save").Click();
+        cut.WaitForAssertion(() => Assert.Equal((7, "Changed"), (saved?.Id, saved?.Name)));
         Assert.True(closed);
         Assert.Contains("m-toast success", cut.Markup);
     }

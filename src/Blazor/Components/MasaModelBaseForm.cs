@@ -41,6 +41,29 @@ namespace BelraNo.Blazor.Components
 
         protected TDv DataModel { get; set; }
 
+        /// <summary>
+        /// Set when a load of the record for LoadedRecId starts; a cancel or a successful save
+        /// clears it, so that the record loads anew. LoadCount numbers the loads.
+        /// </summary>
+        protected bool Loaded { get; set; }
+
+        protected long? LoadedRecId { get; set; }
+
+        protected int LoadCount { get; set; }
+
+        /// <summary>
+        /// Applies a finished load on the renderer's dispatcher unless a newer load has started; a
+        /// failed load is handed to the renderer like an error of the component's own.
+        /// </summary>
+        protected Task ApplyLoadedData(Task<TDv> result, int load) => InvokeAsync(() =>
+        {
+            if (load != LoadCount) return Task.CompletedTask;
+            if (result.IsFaulted) return DispatchExceptionAsync(result.Exception!.InnerException!);
+            DataModel = result.Result;
+            StateHasChanged();
+            return Task.CompletedTask;
+        });
+
         protected virtual async Task HandleOnSave()
         {
             // The SaveLoading flag guards against a double submit while a save is pending.
@@ -63,6 +86,7 @@ namespace BelraNo.Blazor.Components
                     await PopupService!.ToastErrorAsync("保存失败");
                 return;
             }
+            Loaded = false;
             if (PopupService is not null)
                 await PopupService!.ToastSuccessAsync("保存成功");
 
@@ -77,6 +101,7 @@ namespace BelraNo.Blazor.Components
             // The model is cleared before notifying the parent, so the parent sees no stale edit
             // data.
             DataModel = default!;
+            Loaded = false;
             await OnCancel.InvokeAsync();
         }
     }

@@ -61,12 +61,11 @@ public class TalratroDataSelect<TDv>:OwningComponentBase
     public TDv Value
     {
         get => InnerValue;
-        // Every assignment, including one from the parent's parameter, raises ValueChanged without
-        // awaiting it.
+        // A plain assignment, the parent's parameter among them; ValueChanged is raised only when
+        // the user picks an option (BuildRenderTree).
         set
         {
             InnerValue = value;
-            _ = ValueChanged.InvokeAsync(InnerValue);
         }
     }
     [Parameter] public EventCallback<TDv> ValueChanged { get; set; }
@@ -82,10 +81,10 @@ public class TalratroDataSelect<TDv>:OwningComponentBase
             var itemList=  await DbClient.QueryableByObject(BindDv, "it").Select("it", $"it=>new(it.{BindValueField} , it.{BindLabelField})", BindDv).ToListAsync();
             // A JSON round trip turns the projected rows into dictionaries keyed by field name, so
             // the columns can be read by name.
-            var data= Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string,object>>>(Newtonsoft.Json.JsonConvert.SerializeObject(itemList));
-            // The cast needs the deserialized value to already be TDv; JSON numbers come back as
-            // long, so for example an int TDv fails the cast.
-            Items = data?.Select(item => new DataItem<TDv>(item[BindLabelField].ToString() ?? "", (TDv)item[BindValueField]))?.ToList()??[];
+            var data= Newtonsoft.Json.JsonConvert.DeserializeObject<List<Dictionary<string,Newtonsoft.Json.Linq.JToken>>>(Newtonsoft.Json.JsonConvert.SerializeObject(itemList));
+            // The value is converted to TDv, since JSON numbers come back as long whatever the
+            // column's type, for example for an int TDv.
+            Items = data?.Select(item => new DataItem<TDv>(item[BindLabelField].ToString() ?? "", item[BindValueField].ToObject<TDv>()!))?.ToList()??[];
 
         }
         else if (Items.Count <= 0)
@@ -108,7 +107,7 @@ public class TalratroDataSelect<TDv>:OwningComponentBase
             true, 6,
             Attributes, 7,
             Value, 8, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<TDv>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this,
-                __value => Value = __value,
+                __value => { Value = __value; return ValueChanged.InvokeAsync(__value); },
                 Value)), 9, (Expression<Func<TDv>>)(() => Value));
     }
 }

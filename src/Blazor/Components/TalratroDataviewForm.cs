@@ -8,7 +8,7 @@ using SqlSugar;
 namespace BelraNo.Blazor.Components;
 
 /// <summary>
-/// Inline edit form shown as a card; it loads the record for RecId each time parameters are set.
+/// Inline edit form shown as a card; it loads the record for RecId when parameters are set.
 /// </summary>
 public class TalratroDataviewForm<TDv>: BaseDataviewForm<TDv> where TDv:BaseEntity,new()
 {
@@ -105,14 +105,16 @@ public class TalratroDataviewForm<TDv>: BaseDataviewForm<TDv> where TDv:BaseEnti
 
     protected override void OnParametersSet()
     {
-        // The load is not awaited. The result is applied on a continuation thread, so the
-        // re-render is marshalled through InvokeAsync. Result rethrows if the loader faulted, and
-        // every parameter set reloads, replacing unsaved edits.
-        GetEditDataFunc.Invoke(RecId).ContinueWith(result =>
+        // The load is not awaited; ApplyLoadedData applies its result or hands on its error. The
+        // record loads first, and again only for another RecId or after a cancel or a save, so a
+        // parent re-render keeps unsaved edits.
+        if (!Loaded || LoadedRecId != RecId)
         {
-            DataModel = result.Result;
-            _ = InvokeAsync(StateHasChanged);
-        });
+            Loaded = true;
+            LoadedRecId = RecId;
+            var load = ++LoadCount;
+            GetEditDataFunc.Invoke(RecId).ContinueWith(result => ApplyLoadedData(result, load));
+        }
         base.OnParametersSet();
     }
 

@@ -107,17 +107,21 @@ public class TalratroDataviewModalForm<TDv>: BaseDataviewForm<TDv> where TDv: Ba
 
     protected override void OnParametersSet()
     {
-        // Skips loading while hidden, so a closed form makes no fetch.
-        if (Visible)
+        // Skips loading while hidden, so a closed form makes no fetch; a closed panel drops its
+        // record, so that it loads anew when the panel opens. An open panel loads again only for
+        // another RecId, so a parent re-render keeps unsaved edits.
+        if (!Visible)
         {
-
-            // The load is not awaited. Its result lands on another thread, so the re-render goes
-            // through InvokeAsync.
-            GetEditDataFunc.Invoke(RecId).ContinueWith(result =>
-            {
-                DataModel = result.Result;
-                _ = InvokeAsync(StateHasChanged);
-            });
+            DataModel = default!;
+            Loaded = false;
+        }
+        else if (!Loaded || LoadedRecId != RecId)
+        {
+            Loaded = true;
+            LoadedRecId = RecId;
+            // The load is not awaited; ApplyLoadedData applies its result or hands on its error.
+            var load = ++LoadCount;
+            GetEditDataFunc.Invoke(RecId).ContinueWith(result => ApplyLoadedData(result, load));
         }
         base.OnParametersSet();
     }
@@ -130,9 +134,11 @@ public class TalratroDataviewModalForm<TDv>: BaseDataviewForm<TDv> where TDv: Ba
         }
         catch (Exception)
         {
-            // A failing save cancels the modal's own save action, but the next line still closes
-            // the panel.
+            // A failing save cancels the modal's own save action, tells the user, and keeps the
+            // panel open with the edits.
             args.Cancel();
+            await PopupService.ToastErrorAsync("保存失败");
+            return;
         }
         await SetVisible(false);
     }

@@ -41,16 +41,19 @@ namespace BelraNo.Blazor.Components
         /// </summary>
         protected int InnerPageRecCount { get; set; } = 1;
 
+        /// <summary>
+        /// The PageRecCount that InnerPageRecCount was last set from.
+        /// </summary>
+        protected int GivenPageRecCount { get; set; }
+
         protected int PaginationCount { get; set; }
 
         protected DataOptions? LoadDataOptions { get; set; }
 
         /// <summary>
-        /// Static, so it is built once per closed generic type and shared by every instance for the
-        /// same TDv. The "Action" header text is translated only by the first instance to
-        /// initialize, so later instances reuse that first translation.
+        /// Built by each instance, so the "Action" header text is in its own user's language.
         /// </summary>
-        protected static IEnumerable<DataTableHeader<TDv>> TableHeaders { get; set; } = default!;
+        protected IEnumerable<DataTableHeader<TDv>> TableHeaders { get; set; } = default!;
 
         /// <summary>
         /// Skeleton placeholder of ten list items, shown while DataLoadingState is true.
@@ -386,9 +389,9 @@ namespace BelraNo.Blazor.Components
 
             }
 
-            // Runs on every parameter set, so a page size picked from the footer menu is reset to
-            // PageRecCount whenever the parent re-renders this component.
-            InnerPageRecCount = PageRecCount;
+            // Follows PageRecCount only when the parent sets a new one, so a page size picked from
+            // the footer menu stays when the parent merely re-renders this component.
+            if (PageRecCount != GivenPageRecCount) InnerPageRecCount = GivenPageRecCount = PageRecCount;
         }
 
         /// <summary>
@@ -404,8 +407,8 @@ namespace BelraNo.Blazor.Components
 
         protected override void OnInitialized()
         {
-            // The ??= keeps the first built header list; columns and the action header are never
-            // rebuilt for this TDv after that.
+            // The ??= keeps the header list built first; columns and the action header are not
+            // rebuilt for this instance after that.
             TableHeaders ??= typeof(TDv).GetDataviewColumnList()
                     .Select(item => new DataTableHeader<TDv>
                     {

@@ -40,7 +40,8 @@ namespace BelraNo.Blazor.MsAppClient.DynamicModule
 
         /// <summary>
         /// Builds and compiles one C# source with a routable subclass per map, each named after its
-        /// component with the MKDPage suffix and carrying the Route and optional Layout attributes.
+        /// component with the MKDPage suffix and the map's index, and carrying the Route and optional
+        /// Layout attributes.
         /// </summary>
         internal static Assembly Builder(Assembly currentAssembly, List<DynamicRouteMap> routeMaps)
         {
@@ -58,8 +59,8 @@ namespace BelraNo.Blazor.MsAppClient.DynamicModule
             {
                 var currType = map.RenderComponentType;
                 // Namespaces are gathered so the generated source can use bare type names; two
-                // components sharing a simple name in different namespaces would produce duplicate
-                // class names.
+                // components sharing a simple name in different namespaces would make that name
+                // ambiguous.
                 if (currType.Namespace is not null && pageReferenceNamespace.Contains(currType.Namespace) == false)
                 {
                     pageReferenceNamespace.Add(currType.Namespace);
@@ -77,7 +78,8 @@ namespace BelraNo.Blazor.MsAppClient.DynamicModule
                 codeBuilder.AppendLine($"[Route(\"{map.RouteTemplate}\")]");
                 // The page type must be non-sealed and accessible, as the generated class inherits
                 // from it.
-                codeBuilder.AppendLine($"public class {currType.Name}MKDPage : {currType.Name}");
+                // The index keeps the class names apart when one component has several routes.
+                codeBuilder.AppendLine($"public class {currType.Name}MKDPage{routeMaps.IndexOf(map)} : {currType.Name}");
                 codeBuilder.AppendLine("{");
                 codeBuilder.AppendLine("}");
                 codeBuilder.AppendLine("");
