@@ -8,8 +8,9 @@ public static class StringExtensions
     /// </summary>
     public static string ToWebAccessPath(this string path)
     {
-        var parts = path.Replace('\\', '/').Split('/', StringSplitOptions.RemoveEmptyEntries);
-        var trailing = parts.Length > 0 && path.Replace('\\', '/').EndsWith('/') ? "/" : "";
+        path = path.Replace('\\', '/');
+        var parts = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
+        var trailing = parts.Length > 0 && path.EndsWith('/') ? "/" : "";
         return "/" + string.Join("/", parts) + trailing;
     }
 }

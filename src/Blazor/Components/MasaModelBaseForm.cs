@@ -47,22 +47,30 @@ namespace BelraNo.Blazor.Components
         /// </summary>
         protected bool Loaded { get; set; }
 
-        protected long? LoadedRecId { get; set; }
+        private long? LoadedRecId { get; set; }
 
-        protected int LoadCount { get; set; }
+        private int LoadCount { get; set; }
 
         /// <summary>
-        /// Applies a finished load on the renderer's dispatcher unless a newer load has started; a
-        /// failed load is handed to the renderer like an error of the component's own.
+        /// Starts loading the record for RecId, without awaiting it, unless it is loaded already. The
+        /// result is applied on the renderer's dispatcher unless a newer load has started; a failed
+        /// load is handed to the renderer like an error of the component's own.
         /// </summary>
-        protected Task ApplyLoadedData(Task<TDv> result, int load) => InvokeAsync(() =>
+        protected void LoadDataModel()
         {
-            if (load != LoadCount) return Task.CompletedTask;
-            if (result.IsFaulted) return DispatchExceptionAsync(result.Exception!.InnerException!);
-            DataModel = result.Result;
-            StateHasChanged();
-            return Task.CompletedTask;
-        });
+            if (Loaded && LoadedRecId == RecId) return;
+            Loaded = true;
+            LoadedRecId = RecId;
+            var load = ++LoadCount;
+            GetEditDataFunc.Invoke(RecId).ContinueWith(result => InvokeAsync(() =>
+            {
+                if (load != LoadCount) return Task.CompletedTask;
+                if (result.IsFaulted) return DispatchExceptionAsync(result.Exception!.InnerException!);
+                DataModel = result.Result;
+                StateHasChanged();
+                return Task.CompletedTask;
+            }));
+        }
 
         protected virtual async Task HandleOnSave()
         {

@@ -105,16 +105,9 @@ public class TalratroDataviewForm<TDv>: BaseDataviewForm<TDv> where TDv:BaseEnti
 
     protected override void OnParametersSet()
     {
-        // The load is not awaited; ApplyLoadedData applies its result or hands on its error. The
-        // record loads first, and again only for another RecId or after a cancel or a save, so a
-        // parent re-render keeps unsaved edits.
-        if (!Loaded || LoadedRecId != RecId)
-        {
-            Loaded = true;
-            LoadedRecId = RecId;
-            var load = ++LoadCount;
-            GetEditDataFunc.Invoke(RecId).ContinueWith(result => ApplyLoadedData(result, load));
-        }
+        // The record loads first, and again only for another RecId or after a cancel or a save, so
+        // a parent re-render keeps unsaved edits.
+        LoadDataModel();
         base.OnParametersSet();
     }
 

@@ -115,13 +115,9 @@ public class TalratroDataviewModalForm<TDv>: BaseDataviewForm<TDv> where TDv: Ba
             DataModel = default!;
             Loaded = false;
         }
-        else if (!Loaded || LoadedRecId != RecId)
+        else
         {
-            Loaded = true;
-            LoadedRecId = RecId;
-            // The load is not awaited; ApplyLoadedData applies its result or hands on its error.
-            var load = ++LoadCount;
-            GetEditDataFunc.Invoke(RecId).ContinueWith(result => ApplyLoadedData(result, load));
+            LoadDataModel();
         }
         base.OnParametersSet();
     }
