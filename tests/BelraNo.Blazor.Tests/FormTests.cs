@@ -24,7 +24,7 @@ public class FormTests : LibraryContext
     {
         Item? saved = null;
         var cut = RenderForm(new Item { Id = 5, Name = "Old", Kind = Kind.Small }, (item, isNew) => { saved = isNew ? null : item; return Task.FromResult(true); });
-        cut.WaitForAssertion(() => Assert.Equal(["Item name", "Size", "Kind", "Secret"], cut.FindAll("label").Select(l => l.FirstChild!.TextContent.Trim())));
+        WaitFor(cut, () => Assert.Equal(["Item name", "Size", "Kind", "Secret"], cut.FindAll("label").Select(l => l.FirstChild!.TextContent.Trim())));
         cut.Find("input").Change("New");
         cut.Find("select").Change("1");
         ClickAction(cut, "SaveText");
@@ -38,7 +38,7 @@ public class FormTests : LibraryContext
         var saves = 0;
         var cancelled = false;
         var cut = RenderForm(new Item { Id = 5, Name = "Old" }, (_, _) => Task.FromResult(++saves > 1), () => cancelled = true);
-        cut.WaitForAssertion(() => cut.Find("input"));
+        WaitFor(cut, () => cut.Find("input"));
         cut.Find("input").Change("");
         ClickAction(cut, "SaveText");
         Assert.Equal(0, saves);
@@ -55,9 +55,11 @@ public class FormTests : LibraryContext
     [Fact]
     public async Task InlineFormHandsAFailedLoadToTheRenderer()
     {
+        var load = new TaskCompletionSource<Item>();
         Render<TalratroDataviewForm<Item>>(form => form
-            .Add(f => f.GetEditDataFunc, _ => Task.FromException<Item>(new InvalidOperationException("No such record")))
+            .Add(f => f.GetEditDataFunc, _ => load.Task)
             .Add(f => f.SaveDataFunc, (_, _) => Task.FromResult(true)));
+        load.SetException(new InvalidOperationException("No such record"));
         var error = await Renderer.UnhandledException.WaitAsync(TimeSpan.FromSeconds(5));
         Assert.Equal("No such record", error.Message);
     }
@@ -69,7 +71,7 @@ public class FormTests : LibraryContext
         Db.Insertable(new Tag { Name = "Blue" }).ExecuteCommandAsync().Wait();
         var order = new Order { Id = 1, Title = "First", Lines = [new Line { Id = 1, Text = "Line one" }] };
         var cut = Render<TalratroDynamicDataFormItems<Order>>(p => p.Add(f => f.Model, order));
-        cut.WaitForAssertion(() => Assert.Equal(["", "Red", "Blue"], cut.FindAll("select option").Select(o => o.TextContent)));
+        WaitFor(cut, () => Assert.Equal(["", "Red", "Blue"], cut.FindAll("select option").Select(o => o.TextContent)));
         Assert.Equal("Order title", cut.FindAll("label")[^1].FirstChild!.TextContent.Trim());
         Assert.Contains("Line one", cut.Find(".m-data-table").TextContent);
 
@@ -95,7 +97,7 @@ public class FormTests : LibraryContext
 
     private static void SaveDialog(IRenderedComponent<MApp> cut, string text)
     {
-        cut.WaitForAssertion(() => cut.Find(".m-modal input"));
+        WaitFor(cut, () => cut.Find(".m-modal input"));
         cut.Find(".m-modal input").Change(text);
         cut.Find(".m-modal__save").Click();
     }
@@ -148,7 +150,7 @@ public class FormTests : LibraryContext
         Db.Insertable(new Tag { Name = "Red" }).ExecuteCommandAsync().Wait();
         int? chosen = null;
         var cut = Render<TalratroDataSelect<int>>(p => p.Add(s => s.BindDv, typeof(Tag)).Add(s => s.ValueChanged, value => chosen = value));
-        cut.WaitForAssertion(() => Assert.Equal(["", "Red"], cut.FindAll("option").Select(o => o.TextContent)));
+        WaitFor(cut, () => Assert.Equal(["", "Red"], cut.FindAll("option").Select(o => o.TextContent)));
         cut.Find("select").Change("0");
         Assert.Equal(1, chosen);
     }

@@ -41,10 +41,10 @@ public class TableTests : LibraryContext
     {
         Seed(25);
         var cut = RenderTable();
-        cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll(".m-pagination__item").Count));
+        WaitFor(cut, () => Assert.Equal(3, cut.FindAll(".m-pagination__item").Count));
         cut.Find(".m-menu button").Click();
         cut.FindAll(".m-menu__content li")[1].Click();
-        cut.WaitForAssertion(() => Assert.Equal(20, Names(cut).Count));
+        WaitFor(cut, () => Assert.Equal(20, Names(cut).Count));
 
         cut.FindAll(".m-pagination__item")[1].Click();
         cut.WaitForAssertion(() => Assert.Equal(Enumerable.Range(21, 5).Select(i => "Item " + i), Names(cut)));
@@ -55,23 +55,23 @@ public class TableTests : LibraryContext
     {
         Seed(2);
         var cut = RenderTable();
-        cut.WaitForAssertion(() => Assert.Equal(2, Names(cut).Count));
+        WaitFor(cut, () => Assert.Equal(2, Names(cut).Count));
 
         Click(cut, "mdi-plus");
-        cut.WaitForAssertion(() => Assert.Equal("", cut.Find(".m-modal input").GetAttribute("value") ?? ""));
+        WaitFor(cut, () => Assert.Equal("", cut.Find(".m-modal input").GetAttribute("value") ?? ""));
         cut.Find(".m-modal input").Change("Added");
         cut.Find(".m-modal__save").Click();
-        cut.WaitForAssertion(() => Assert.Equal(["Item 1", "Item 2", "Added"], Names(cut)));
+        WaitFor(cut, () => Assert.Equal(["Item 1", "Item 2", "Added"], Names(cut)));
 
         Click(cut, "mdi-pencil");
-        cut.WaitForAssertion(() => Assert.Equal("Item 1", cut.Find(".m-modal input").GetAttribute("value")));
+        WaitFor(cut, () => Assert.Equal("Item 1", cut.Find(".m-modal input").GetAttribute("value")));
         cut.Find(".m-modal input").Change("Changed");
         cut.Find(".m-modal__save").Click();
-        cut.WaitForAssertion(() => Assert.Equal(["Changed", "Item 2", "Added"], Names(cut)));
+        WaitFor(cut, () => Assert.Equal(["Changed", "Item 2", "Added"], Names(cut)));
 
         Click(cut, "mdi-delete");
         cut.FindAll(".m-dialog button")[0].Click();
-        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".m-dialog")));
+        WaitFor(cut, () => Assert.Empty(cut.FindAll(".m-dialog")));
         Assert.Equal(3, AllItems().Count);
         Click(cut, "mdi-delete");
         cut.FindAll(".m-dialog button")[1].Click();
@@ -100,7 +100,7 @@ public class TableTests : LibraryContext
         Assert.Equal(["Root", "Leaf"], cut.FindAll(".m-treeview-node__label").Select(l => l.TextContent));
 
         cut.FindAll("button").First(b => b.InnerHtml.Contains("mdi-pencil")).Click();
-        cut.WaitForAssertion(() => Assert.Equal("Root", cut.Find(".m-modal input").GetAttribute("value")));
+        WaitFor(cut, () => Assert.Equal("Root", cut.Find(".m-modal input").GetAttribute("value")));
         cut.Find(".m-modal__cancel").Click();
         cut.FindAll("button").First(b => b.InnerHtml.Contains("mdi-delete")).Click();
         cut.FindAll(".m-dialog button")[1].Click();
@@ -119,7 +119,7 @@ public class TableTests : LibraryContext
             .Add(f => f.SaveDataFunc, (item, isNew) => ++saves == 1 ? Task.FromException<bool>(new InvalidOperationException("Database down"))
                 : Task.FromResult((saved = isNew ? null : item) is not null))
             .Add(f => f.VisibleChanged, visible => closed = !visible)));
-        cut.WaitForAssertion(() => Assert.Equal("Seven", cut.Find(".m-drawer input").GetAttribute("value")));
+        WaitFor(cut, () => Assert.Equal("Seven", cut.Find(".m-drawer input").GetAttribute("value")));
         cut.Find(".m-drawer input").Change("Changed");
         cut.Render(_ => { });
         Assert.Equal(1, loads);

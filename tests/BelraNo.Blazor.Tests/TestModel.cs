@@ -101,6 +101,17 @@ public abstract class LibraryContext : BunitContext
     }
 
     protected List<Item> AllItems() => Db.Queryable<Item>().ToListAsync().Result;
+
+    /// <summary>
+    /// Waits for the assertion, then for the render that met it to end: a load that lands from another thread
+    /// holds the renderer's dispatcher until its render is done, and bUnit's Click and Change queue behind it
+    /// and return before their handler has run.
+    /// </summary>
+    protected static void WaitFor<T>(IRenderedComponent<T> cut, Action assertion) where T : IComponent
+    {
+        cut.WaitForAssertion(assertion);
+        cut.InvokeAsync(() => { }).Wait();
+    }
 }
 
 public class TestEnvironment : IWebHostEnvironment
