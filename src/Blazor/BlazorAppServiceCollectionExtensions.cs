@@ -64,14 +64,14 @@ public static class BlazorAppServiceCollectionExtensions
     public static void UseBlazorAppClient<AppComponent>(this IApplicationBuilder app, string basePath, List<RouteNode> routes)
     {
         app.UseBlazorDynamicModule();
-        var compoments = ComponentTableHelper.GetComponentTables().Values.Where(item => item.HasAttribute<TalratroPageNameAttribute>(true)).ToDictionary(item => item.GetCustomAttribute<TalratroPageNameAttribute>(true).Name, item => item);
+        var components = ComponentTableHelper.GetComponentTables().Values.Where(item => item.HasAttribute<TalratroPageNameAttribute>(true)).ToDictionary(item => item.GetCustomAttribute<TalratroPageNameAttribute>(true).Name, item => item);
         var blazorDynamicModuleManager = app.ApplicationServices.GetRequiredService<DynamicModuleManager>();
         BlazorAppHelper.BasePath = string.IsNullOrEmpty(basePath) ? "/" : basePath;
         app.AddDynamicBlazorModule(mp =>
         {
             routes.ForEach(route =>
             {
-                var componentType = compoments.TryGetValue(route.Name, out var _type) ? _type : null;
+                var componentType = components.TryGetValue(route.Name, out var _type) ? _type : null;
                 if (!string.IsNullOrEmpty(route.Route) && componentType != null)
                 {
                     mp.AddBlazorPage(route.Route, componentType);

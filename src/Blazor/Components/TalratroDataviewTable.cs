@@ -58,7 +58,7 @@ namespace BelraNo.Blazor.Components
         /// <summary>
         /// Skeleton placeholder of ten list items, shown while DataLoadingState is true.
         /// </summary>
-        protected static RenderFragment KeletonLoaderContent => __builder2 =>
+        protected static RenderFragment SkeletonLoaderContent => __builder2 =>
         {
             __builder2.OpenComponent<MSkeletonLoader>(0);
             __builder2.AddAttribute(1, "Class", "ma-xl-0");
@@ -166,7 +166,7 @@ namespace BelraNo.Blazor.Components
                         __builder2.AddContent(44, context.Value);
                     }
                 }));
-                __builder.AddAttribute(45, "LoadingContent", (RenderFragment)(__builder2 => __builder2.AddContent(46, KeletonLoaderContent)));
+                __builder.AddAttribute(45, "LoadingContent", (RenderFragment)(__builder2 => __builder2.AddContent(46, SkeletonLoaderContent)));
                 __builder.AddAttribute(47, "NoDataContent", (RenderFragment)(__builder2 =>
                 {
                     __builder2.AddContent(48, I18n?.T("No data for now"));
@@ -201,7 +201,7 @@ namespace BelraNo.Blazor.Components
                         __builder2.AddContent(67, CreateHeader());
                     }
                 }));
-                __builder.AddAttribute(68, "LoadingContent", (RenderFragment)(__builder2 => __builder2.AddContent(69, KeletonLoaderContent)));
+                __builder.AddAttribute(68, "LoadingContent", (RenderFragment)(__builder2 => __builder2.AddContent(69, SkeletonLoaderContent)));
                 // Only the item list from the iterator's tuple reaches BodyContent; the selection
                 // function and action in the tuple are dropped.
                 __builder.AddAttribute(70, "ChildContent", (RenderFragment<(IEnumerable<TDv>, Func<TDv, bool>, Action<TDv, bool>)>)(context => __builder2 =>

@@ -19,7 +19,7 @@ namespace BelraNo.Blazor.Components.DynamicDataFormItems
     /// </summary>
     public class DataFormItem<TDv> where TDv : BaseEntity, new()
     {
-        private TDv Insatace { get; set; }
+        private TDv Instance { get; set; }
         private PropertyInfo FieldInfo { get; set; }
         public string Title { get; set; }
         public Type ComponentType { get; set; }
@@ -28,7 +28,7 @@ namespace BelraNo.Blazor.Components.DynamicDataFormItems
         public int OrderNum { get; set; }
         public DataFormItem(TDv obj, PropertyInfo field, DataviewFormItemAttribute? formItem )
         {
-            Insatace = obj;
+            Instance = obj;
             FieldInfo= field;
             Title = formItem?.Title ?? field.Name;
             OrderNum = formItem?.Order ?? 0;
@@ -114,11 +114,11 @@ namespace BelraNo.Blazor.Components.DynamicDataFormItems
         {
             get
             {
-                return FieldInfo.GetValue(Insatace);
+                return FieldInfo.GetValue(Instance);
             }
             set
             {
-                FieldInfo.SetValue(Insatace, value);
+                FieldInfo.SetValue(Instance, value);
             }
         }
         private EventCallback<T> CreateEventCallback<T>()

@@ -27,13 +27,13 @@ namespace BelraNo.Blazor.MsAppClient.DynamicModule
         {
             var service = app.ApplicationServices.GetRequiredService<IDynamicModuleServiceProvider>();
             //初始化模块
-            foreach (var moudle in MkApp.AppModules)
+            foreach (var module in MkApp.AppModules)
             {
-                if (moudle is IAppStartup)
+                if (module is IAppStartup)
                 {
                     continue;
                 }
-                service?.Register(moudle.GetType().Assembly);
+                service?.Register(module.GetType().Assembly);
             }
         }
 
