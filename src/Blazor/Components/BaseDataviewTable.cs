@@ -141,11 +141,11 @@ public class BaseDataviewTable<TDv>: OwningComponentBase where TDv:BaseEntity,ne
         return Task.FromResult(new TDv());
     }
 
-    protected async Task<bool> SaveDataHandle(TDv menu, bool isNew)
+    protected async Task<bool> SaveDataHandle(TDv data, bool isNew)
     {
         if (SaveDataFunc is not null)
         {
-            return await SaveDataFunc.Invoke(menu, isNew);
+            return await SaveDataFunc.Invoke(data, isNew);
         }
         else
         {
@@ -153,12 +153,12 @@ public class BaseDataviewTable<TDv>: OwningComponentBase where TDv:BaseEntity,ne
             // count; an update puts the form's copy in the listed row's place.
             if (isNew)
             {
-                Items?.Add(menu);
+                Items?.Add(data);
                 TotalRecCount = Items?.Count ?? 0;
             }
-            else if (Items?.FindIndex(x => x.Id == menu.Id) is int index and >= 0)
+            else if (Items?.FindIndex(x => x.Id == data.Id) is int index and >= 0)
             {
-                Items[index] = menu;
+                Items[index] = data;
             }
             return await Task.FromResult(true);
         }

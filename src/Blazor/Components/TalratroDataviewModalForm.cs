@@ -53,10 +53,10 @@ public class TalratroDataviewModalForm<TDv>: BaseDataviewForm<TDv> where TDv: Ba
     /// Hides locally right away, then tells the parent, so the panel closes even if the parent does
     /// not bind Visible back.
     /// </summary>
-    private async Task SetVisible(bool b)
+    private async Task SetVisible(bool visible)
     {
         Visible = false;
-        await VisibleChanged.InvokeAsync(b);
+        await VisibleChanged.InvokeAsync(visible);
     }
 
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
