@@ -58,7 +58,7 @@ namespace BelraNo.Blazor.MsAppClient.Components.MiniConfirm
                 __builder2.AddAttribute(8, "ChildContent", ((RenderFragment)((__builder3) =>
                 {
                     __builder3.OpenComponent<MRow>(9);
-                    __builder3.AddComponentParameter(10, "Align", (Object)RuntimeHelpers.TypeCheck<StringEnum<AlignTypes>>((StringEnum<AlignTypes>)(AlignTypes)3));
+                    __builder3.AddComponentParameter(10, "Align", (Object)RuntimeHelpers.TypeCheck<StringEnum<AlignTypes>>((StringEnum<AlignTypes>)AlignTypes.Center));
                     __builder3.AddAttribute(11, "ChildContent", ((RenderFragment)((__builder4) =>
                     {
                         __builder4.OpenComponent<MCol>(12);
