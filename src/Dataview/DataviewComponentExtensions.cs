@@ -16,8 +16,7 @@ public static class DataviewComponentExtensions
 {
     internal static IEnumerable<PropertyInfo> GetAllFields(Type dvType)
     {
-        var lts=dvType.GetProperties(BindingFlags.Instance | BindingFlags.Public |BindingFlags.NonPublic  | BindingFlags.FlattenHierarchy).ToList();
-        return lts;
+        return dvType.GetProperties(BindingFlags.Instance | BindingFlags.Public |BindingFlags.NonPublic  | BindingFlags.FlattenHierarchy).ToList();
     }
 
     internal static IEnumerable<PropertyInfo> GetTableQueryFields(Type dvType, params string[] queryIgnores)
@@ -60,7 +59,7 @@ public static class DataviewComponentExtensions
             field.HasAttribute<DataviewColumnAttribute>() || columns.Any(item => item.Name == field.Name)
         ).ToList();
         orderNum = 0;
-        var list = (filteredColumns.Any() ? filteredColumns : allFields)
+        return (filteredColumns.Any() ? filteredColumns : allFields)
             .Select(field =>
             {
                 var display=field.GetCustomAttribute<DisplayAttribute>();
@@ -89,7 +88,6 @@ public static class DataviewComponentExtensions
             })
             .OrderBy(item => item.Item2.Order)
             .ToList();
-        return list;
     }
 
     public static IEnumerable<(PropertyInfo, DataviewFormItemAttribute)> GetDataviewFormItemList(this Type dvType)
@@ -115,7 +113,7 @@ public static class DataviewComponentExtensions
         ).ToList();
 
         orderNum = 0;
-        var list = (filteredColumns.Any() ?  filteredColumns : allFields)
+        return (filteredColumns.Any() ?  filteredColumns : allFields)
             .Select(field =>
             {
                 var display = field.GetCustomAttribute<DisplayAttribute>();
@@ -144,7 +142,6 @@ public static class DataviewComponentExtensions
             })
             .OrderBy(item => item.Item2.Order)
             .ToList();
-        return list;
     }
 
 

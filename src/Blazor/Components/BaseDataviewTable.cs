@@ -160,7 +160,7 @@ public class BaseDataviewTable<TDv>: OwningComponentBase where TDv:BaseEntity,ne
             {
                 Items[index] = data;
             }
-            return await Task.FromResult(true);
+            return true;
         }
     }
 

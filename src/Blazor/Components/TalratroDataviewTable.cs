@@ -331,9 +331,7 @@ namespace BelraNo.Blazor.Components
                                 // PageRecCount 10 gives 10, 20, 30, 40, 50.
                                 for (var i = 1; i <= 5; i++)
                                 {
-                                    // Copies the loop variable so the key and the click handler
-                                    // each use this item's value.
-                                    var temp = i;
+                                    // The click handler takes this item's own page size.
                                     var number = i * PageRecCount;
                                     __builder5.OpenComponent<MListItem>(34);
                                     __builder5.AddAttribute(35, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => InnerPageRecCountChangeHandle(number)));
@@ -343,7 +341,7 @@ namespace BelraNo.Blazor.Components
                                         __builder6.AddAttribute(38, "ChildContent", (RenderFragment)(__builder7 => __builder7.AddContent(39, number)));
                                         __builder6.CloseComponent();
                                     }));
-                                    __builder5.SetKey(temp);
+                                    __builder5.SetKey(i);
                                     __builder5.CloseComponent();
                                 }
                             }));

@@ -46,7 +46,7 @@ public class TalratroDynamicDataFormItems<TDv> : ComponentBase where TDv : BaseE
                     {
                         colBuilder.OpenComponent<DynamicComponent>(5);
                         colBuilder.AddComponentParameter(6, "Type", item.ComponentType);
-                        colBuilder.AddComponentParameter(7, "Parameters", (IDictionary<string, object>)item.ComponentProps);
+                        colBuilder.AddComponentParameter(7, "Parameters", item.ComponentProps);
                         colBuilder.CloseComponent();
                     }));
                     rowBuilder.CloseComponent();

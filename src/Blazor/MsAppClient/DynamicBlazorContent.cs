@@ -38,7 +38,7 @@ namespace BelraNo.Blazor.MsAppClient
                 __builder2.AddComponentParameter(4, "AppAssembly", (object)RuntimeHelpers.TypeCheck<Assembly>(EntryAssembly));
                 // Module assemblies are read on every render, so modules must be registered before
                 // the router first renders or their pages are not routable.
-                __builder2.AddComponentParameter(5, "AdditionalAssemblies", (object)RuntimeHelpers.TypeCheck<IEnumerable<Assembly>>((IEnumerable<Assembly>)DynamicModuleManager.ModuleAssemblys));
+                __builder2.AddComponentParameter(5, "AdditionalAssemblies", (object)RuntimeHelpers.TypeCheck<IEnumerable<Assembly>>(DynamicModuleManager.ModuleAssemblys));
                 __builder2.AddAttribute(6, "Found", (RenderFragment<RouteData>)((RouteData routeData) => 
                 __builder3 => {
                     __builder3.OpenComponent<CascadingValue<RouteData>>(7);

@@ -47,8 +47,7 @@ public class AxiosService
             { AppSettings.Value.RequestDateTimeAttrName,timestamp}
         });
         headers = headers == null ? defaultHeaders : headers.AddOrUpdate(defaultHeaders);
-        var res = await JSRuntime.InvokeAsync<RESTfulResult<T>>("MKAxios", "post", "json", "utf-8", "XSRF-TOKEN", "X-XSRF-TOKEN", headers, Path.Combine(Options.CurrentValue.BaseUrl, url), data);
-        return res;
+        return await JSRuntime.InvokeAsync<RESTfulResult<T>>("MKAxios", "post", "json", "utf-8", "XSRF-TOKEN", "X-XSRF-TOKEN", headers, Path.Combine(Options.CurrentValue.BaseUrl, url), data);
     }
 
     public async Task<RESTfulResult<T>> Get<T>(string url, object? data = null, Dictionary<string, string>? headers = null) where T : class
@@ -60,8 +59,7 @@ public class AxiosService
             { AppSettings.Value.RequestDateTimeAttrName,timestamp}
         });
         headers = headers == null ? defaultHeaders : headers.AddOrUpdate(defaultHeaders);
-        var res = await JSRuntime.InvokeAsync<RESTfulResult<T>>("MKAxios", "get", "json", "utf-8", "XSRF-TOKEN", "X-XSRF-TOKEN", headers, Path.Combine(Options.CurrentValue.BaseUrl, url), data);
-        return res;
+        return await JSRuntime.InvokeAsync<RESTfulResult<T>>("MKAxios", "get", "json", "utf-8", "XSRF-TOKEN", "X-XSRF-TOKEN", headers, Path.Combine(Options.CurrentValue.BaseUrl, url), data);
     }
 
     public async Task<RESTfulResult<T>> Get<T>(string url, Dictionary<string, string>? headers = null) where T : class

@@ -18,8 +18,7 @@ public static class PopupServiceExtensions
         var opened = await service.OpenAsync(typeof(TalratroMiniConfirm), ComponentExtensions.ToParameters(options));
         // Anything other than a boolean true, including null when the popup is dismissed, counts
         // as not confirmed.
-        var result = opened is bool confirmed && confirmed;
-        return result;
+        return opened is bool confirmed && confirmed;
     }
 
     /// <summary>
@@ -35,8 +34,7 @@ public static class PopupServiceExtensions
         };
 
         var opened = await service.OpenAsync(typeof(TalratroMiniConfirm), ComponentExtensions.ToParameters(options));
-        var result = opened is bool confirmed && confirmed;
-        return result;
+        return opened is bool confirmed && confirmed;
     }
 }
 public class MiniConfirmOptions

@@ -48,8 +48,7 @@ namespace BelraNo.Blazor.Components.DynamicDataFormItems
                 {
                     if (Value==null)
                     {
-						IList itemslist = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(valType.GetGenericArguments()))!;
-						Value = itemslist;
+						Value = Activator.CreateInstance(typeof(List<>).MakeGenericType(valType.GetGenericArguments()));
 					}
 					ComponentType = typeof(TalratroDataviewDetailEditTable<>);
                     ComponentProps.Add("Items", Value);
