@@ -367,8 +367,8 @@ namespace BelraNo.Blazor.Components
 
         protected override void OnParametersSet()
         {
-            // Adds the full-size class unless the table is neither in page mode nor Full.
-            CardClass = !(!PageMode && !Full) ? "mk-dv-table mk-table-full" : "mk-dv-table";
+            // Adds the full-size class in page mode or when Full is set.
+            CardClass = PageMode || Full ? "mk-dv-table mk-table-full" : "mk-dv-table";
 
             // A "Class" from the splatted attributes is merged into CardClass and then removed, so
             // AddMultipleAttributes does not pass a second Class that overrides the merged value.
