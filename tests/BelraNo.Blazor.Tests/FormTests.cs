@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BelraNo.Blazor.Tests;
 
-/// <summary>Jobs 8, 10, 11 and 12: the inline form, the generated fields, the detail table and the data select.</summary>
+/// <summary>The inline form, the generated fields, the detail table and the data select.</summary>
 public class FormTests : LibraryContext
 {
     private IRenderedComponent<MApp> RenderForm<TDv>(TDv record, Func<TDv, bool, Task<bool>> save, Action? cancel = null) where TDv : SqlSugar.BaseEntity, new() =>

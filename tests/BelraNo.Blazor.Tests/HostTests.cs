@@ -16,7 +16,7 @@ using Xunit;
 
 namespace BelraNo.Blazor.Tests;
 
-/// <summary>Jobs 1 to 4: an app hosted as the example hosts it, answering through a test server.</summary>
+/// <summary>An app hosted as the example hosts it, answering through a test server.</summary>
 public class HostTests
 {
     private static async Task<string> GetAsync(string path, string? token = null)
@@ -59,7 +59,8 @@ public class HostTests
     }
 }
 
-/// <summary>Jobs 3, 14, 17, 18 and 20 through the library's components in bUnit.</summary>
+/// <summary>The frame components, the page frame, the client fingerprint, navigation and run-time modules, through the
+/// library's components in bUnit.</summary>
 public class AppComponentTests : LibraryContext
 {
     [Fact]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BelraNo.Blazor.Tests;
 
-/// <summary>Jobs 13, 16 and 19: the upload button, browser HTTP calls and the dataview metadata.</summary>
+/// <summary>The upload button, browser HTTP calls and the dataview metadata.</summary>
 public class ServiceTests : LibraryContext
 {
     private string Uploads => Path.Combine(Folder, "uploads");

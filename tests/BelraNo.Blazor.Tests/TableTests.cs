@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BelraNo.Blazor.Tests;
 
-/// <summary>Jobs 5, 6, 7, 9 and 15: the record table, its iterator mode, the tree, the dialog and the confirm popup.</summary>
+/// <summary>The record table, its iterator mode, the tree, the dialog and the confirm popup.</summary>
 public class TableTests : LibraryContext
 {
     private IRenderedComponent<MApp> RenderTable(Action<ComponentParameterCollectionBuilder<TalratroDataviewTable<Item>>>? more = null) =>
