@@ -17,7 +17,7 @@ namespace BelraNo.Blazor.Components;
 /// </summary>
 public class BaseDataviewTable<TDv>: OwningComponentBase where TDv:BaseEntity,new()
 {
-    #region Page Properies
+    #region Page Properties
 
     [Inject]
     protected IPopupService PopupService { [return: NotNull] get; set; } = null!;
